@@ -513,8 +513,7 @@ namespace S9AppFramework
                     public static string returnssAuditSize()
                     {
                         // The page count is multiplied by 8 KB and divided by 1000, not 1024, so
-                        // this is close to MB. The value is an integer and goes through a string
-                        // cast, which fails for a numeric result.
+                        // this is close to MB. The integer comes back as its text.
                         string sqlcmd = @"SELECT SUM(a.total_pages) * 8 / 1000 AS TotalSpaceMB FROM sys.tables t INNER JOIN sys.indexes i ON t.object_id = i.object_id INNER JOIN sys.partitions p ON i.object_id = p.object_id AND i.index_id = p.index_id INNER JOIN sys.allocation_units a ON p.partition_id = a.container_id LEFT OUTER JOIN sys.schemas s ON t.schema_id = s.schema_id WHERE t.Name LIKE 'ssaudit' AND t.is_ms_shipped = 0 AND i.object_id > 255 GROUP BY t.Name, s.Name, p.Rows ORDER BY t.Name; ";
                         return Data.SQL.runSQLQueryReturnValueString(sqlcmd);
                     }
@@ -601,8 +600,7 @@ namespace S9AppFramework
                     public static string getSQLIndexSize()
                     {
                         // The used pages times 8 give KB; dividing by 1000 gives about MB as an
-                        // integer. The result is numeric, so the string cast in the helper fails
-                        // and null is returned.
+                        // integer, which comes back as its text.
                         string sqlcmd = @"SELECT SUM(Indexsize) / 1000 AS INDEXINMB FROM (SELECT OBJECT_SCHEMA_NAME(i.OBJECT_ID) AS SchemaName, OBJECT_NAME(i.OBJECT_ID) AS TableName, i.name AS IndexName, i.index_id AS IndexID,8 * SUM(a.used_pages) AS Indexsize FROM sys.indexes AS i JOIN sys.partitions AS p ON p.OBJECT_ID = i.OBJECT_ID AND p.index_id = i.index_id JOIN sys.allocation_units AS a ON a.container_id = p.partition_id GROUP BY i.OBJECT_ID,i.index_id,i.name) INDEXSIZE";
                         return Data.SQL.runSQLQueryReturnValueString(sqlcmd);
                     }
@@ -1490,9 +1488,8 @@ namespace S9AppFramework
 
                     public static int countGCCores()
                     {
-                        // SUM over no matching rows returns NULL, and bigint or decimal results do
-                        // not unbox to int. Either case throws in runSQLQueryReturnValueInt rather
-                        // than giving 0.
+                        // SUM over no matching rows returns NULL, which runSQLQueryReturnValueInt
+                        // gives as 0.
                         string query = "SELECT SUM([COUNT]) AS RETURNVALUE FROM SSCAPTURE.DBO.LICENSEALLOCATIONS WHERE LICENSETYPE = 'GCE' ";
 
                         int count = Data.SQL.runSQLQueryReturnValueInt(query);
@@ -1786,12 +1783,10 @@ namespace S9AppFramework
                                 openSQLConnection();
                                 SqlCommand command = new SqlCommand(query, SQLServerSettings.SQLConnection);
                                 command.CommandTimeout = 300;
-                                // ExecuteScalar returns an object that must box an int; a
-                                // COUNT_BIG, a bigint or decimal SUM, or a NULL result (SUM over
-                                // no rows) makes this cast throw. That InvalidCastException is not
-                                // a SqlException, so it escapes the retry loop and reaches the
-                                // caller.
-                                int returnValue = (int)command.ExecuteScalar();
+                                // A bigint or decimal answer is converted; NULL (SUM over no
+                                // rows) and no row give 0.
+                                object scalar = command.ExecuteScalar();
+                                int returnValue = scalar is DBNull ? 0 : Convert.ToInt32(scalar);
                                 closeSQLConnection();
                                 queryExecuted = true; // Query executed successfully
 
@@ -1833,10 +1828,11 @@ namespace S9AppFramework
                             openSQLConnection();
                             SqlCommand command = new SqlCommand(query, SQLServerSettings.SQLConnection);
                             command.CommandTimeout = 300;
-                            // The cast needs a string or null result; a numeric scalar throws, the
-                            // catch logs it, and the method returns null or "" depending on
-                            // returnEmpty.
-                            string returnValue = (string)command.ExecuteScalar();
+                            // A numeric answer comes back as its text. A NULL answer fails the
+                            // cast, the catch logs it, and the method returns null or ""
+                            // depending on returnEmpty.
+                            object scalar = command.ExecuteScalar();
+                            string returnValue = scalar is ValueType ? Convert.ToString(scalar) : (string)scalar;
 
                             closeSQLConnection();
                             return returnValue;
@@ -2119,7 +2115,7 @@ var myChart = new Chart(ctx, {
                     }
                     else
                     {
-                        return @"<h3>" + message + "<h3>";
+                        return @"<h3>" + message + "</h3>";
                     }
 
 

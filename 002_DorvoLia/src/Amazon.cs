@@ -23,7 +23,7 @@ namespace DorvoLia
             using (HttpClient client = new HttpClient())
             {
 
-                client.BaseAddress = new Uri("https://upload-api.example/");
+                client.BaseAddress = new Uri(System.Configuration.ConfigurationManager.AppSettings["uploadApiAddress"]);
                 client.DefaultRequestHeaders.Add("x-api-key", "YOUR_API_KEY");
 
                 Task<HttpResponseMessage> task = Task.Run(() => client.GetAsync("default?file=" + filename));

@@ -31,7 +31,7 @@ namespace DorvoLia
             updateStatus("Connecting to the Internet...");
             // Download Authorized JSON File
             var webClient = new System.Net.WebClient();
-            string result = webClient.DownloadString("https://auth-hosting.example/DorvoLia/Authorization.json");
+            string result = webClient.DownloadString(System.Configuration.ConfigurationManager.AppSettings["authorizationFileAddress"]);
             updateStatus("Checking Authorization.");
             var json = JArray.Parse(result);
             bool authorized = false;
