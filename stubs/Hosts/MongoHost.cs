@@ -8,51 +8,25 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
 namespace Hosts
 {
-    public class MongoHost
+    public class MongoHost : TcpHost
     {
-        private readonly TcpListener listener;
         private readonly Dictionary<string, Dictionary<string, List<BsonDocument>>> databases = new Dictionary<string, Dictionary<string, List<BsonDocument>>>();
         private int requestID;
 
-        public MongoHost(string dataFolder, int port = 27017)
+        public MongoHost(string dataFolder, int port = 27017) : base(port)
         {
             foreach (string folder in Directory.GetDirectories(Path.Combine(dataFolder, "mongo")))
                 databases[Path.GetFileName(folder)] = Directory.GetFiles(folder, "*.json").ToDictionary(Path.GetFileNameWithoutExtension,
                     file => BsonSerializer.Deserialize<BsonArray>(File.ReadAllText(file)).Select(value => value.AsBsonDocument).ToList());
-            listener = new TcpListener(IPAddress.Loopback, port);
         }
 
-        public void Start()
-        {
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        TcpClient client = listener.AcceptTcpClient();
-                        new Thread(() => serve(client)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (SocketException) { }
-                catch (ObjectDisposedException) { }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            listener.Stop();
-        }
-
-        private void serve(TcpClient client)
+        protected override void serve(TcpClient client)
         {
             try
             {

@@ -10,21 +10,18 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 
 namespace Hosts
 {
-    public class SqlServerHost
+    public class SqlServerHost : TcpHost
     {
-        private readonly TcpListener listener;
         private readonly string databaseFolder;
         private readonly List<string> databases = new List<string>();
 
-        public SqlServerHost(string dataFolder, int port = 1433)
+        public SqlServerHost(string dataFolder, int port = 1433) : base(port)
         {
             SqliteFunction.RegisterFunction(typeof(LenFunction));
             SqliteFunction.RegisterFunction(typeof(ConcatFunction));
@@ -44,32 +41,6 @@ namespace Hosts
                     command.ExecuteNonQuery();
                 }
             }
-            listener = new TcpListener(IPAddress.Loopback, port);
-        }
-
-        public void Start()
-        {
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        TcpClient client = listener.AcceptTcpClient();
-                        new Thread(() => serve(client)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (SocketException) { }
-                catch (ObjectDisposedException) { }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            listener.Stop();
-            SqliteConnection.ClearAllPools();
-            try { Directory.Delete(databaseFolder, true); } catch (IOException) { }
         }
 
         /// <summary>
@@ -129,7 +100,7 @@ CREATE TEMP VIEW sys_database_files AS SELECT (c.page_count * s.page_size + 8191
             return connection;
         }
 
-        private void serve(TcpClient client)
+        protected override void serve(TcpClient client)
         {
             SqliteConnection database = null;
             string name = "master";

@@ -40,11 +40,6 @@ namespace Hosts
             }) { IsBackground = true }.Start();
         }
 
-        public void Stop()
-        {
-            listener.Stop();
-        }
-
         private void answer(HttpListenerContext context)
         {
             HttpListenerRequest request = context.Request;
