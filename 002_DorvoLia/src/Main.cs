@@ -104,7 +104,8 @@ namespace DorvoLia
         {
             Settings.globalSearchInstalled = Configuration.globalSearchPresent();
             Settings.globalCaptureInstalled = Configuration.globalCapturePresent();
-            Settings.frevvoInstalled = Configuration.getFrevvoCount() > 0;
+            int frevvoCount = Configuration.getFrevvoCount();
+            Settings.frevvoInstalled = frevvoCount > 0;
             Dictionary<int, string> databaseIDs = Settings.globalSearchInstalled ? Configuration.returnDatabaseIDs() : new Dictionary<int, string>();
             Settings.documentDatabases = databaseIDs.Values.Select(Configuration.returnDatabaseNameByID).ToList();
             Settings.globalFormsInstalled = false;
@@ -192,7 +193,7 @@ namespace DorvoLia
             if (Settings.frevvoInstalled)
             {
                 html.Append(HTML.writeHeader("Frevvo", 2));
-                html.Append(value("Forms", Configuration.getFrevvoCount()));
+                html.Append(value("Forms", frevvoCount));
                 html.Append(value("Form Mappings", Configuration.getWebFormsMappingCount()));
             }
 
