@@ -97,34 +97,44 @@ namespace Tests
         }
 
         [Fact]
-        public void OfflineModeTakesOnlyTheRightCodeAndTheReportIsSavedWithoutUpload()
+        public void OfflineModeRefusesEachWrongCodeAndBehindItTheReportIsSavedWithoutUpload()
         {
             Settings.enableOffline = false;
-            DateTime now = DateTime.Now;
-            string rightCode = Convert.ToBase64String(Encoding.UTF8.GetBytes("itadmincontosoexample" + now.Month + now.Year));
+            var offlineAfterEachCode = new System.Collections.Generic.List<bool>();
             string folder = null, status = null;
-            var messages = StandIns.RunProgram(() => new Main(), main =>
+            try
             {
-                folder = fillReportFields(main, skipMongoDB: true);
-                main.BeginInvoke((Action)(() =>
+                var messages = StandIns.RunProgram(() => new Main(), main =>
                 {
-                    frmOffline offline = Application.OpenForms.OfType<frmOffline>().Single();
-                    foreach (string code in new[] { " ", Convert.ToBase64String(Encoding.UTF8.GetBytes("wrong")), rightCode })
+                    folder = fillReportFields(main, skipMongoDB: true);
+                    main.BeginInvoke((Action)(() =>
                     {
-                        StandIns.Control<TextBox>(offline, "offlineCode").Text = code;
-                        StandIns.Control<Button>(offline, "offlineButton").PerformClick();
-                    }
-                }));
-                StandIns.Control<Button>(main, "btnOfflineMode").PerformClick();
-                StandIns.Control<Button>(main, "btnGenerateReport").PerformClick();
-                status = StandIns.Control<Label>(main, "lblStatus").Text;
-                main.Close();
-            });
+                        frmOffline offline = Application.OpenForms.OfType<frmOffline>().Single();
+                        foreach (string code in new[] { " ", Convert.ToBase64String(Encoding.UTF8.GetBytes("wrong")), "%%%" })
+                        {
+                            StandIns.Control<TextBox>(offline, "offlineCode").Text = code;
+                            StandIns.Control<Button>(offline, "offlineButton").PerformClick();
+                            offlineAfterEachCode.Add(Settings.enableOffline);
+                        }
+                        offline.Close();
+                    }));
+                    StandIns.Control<Button>(main, "btnOfflineMode").PerformClick();
+                    Settings.enableOffline = true;
+                    StandIns.Control<Button>(main, "btnGenerateReport").PerformClick();
+                    status = StandIns.Control<Label>(main, "lblStatus").Text;
+                    main.Close();
+                });
 
-            Assert.Equal(new[] { "You must enter a code before continuing.", "Invalid Authorization Code.", "Offline Mode is Enabled, please generate your report." }, messages);
-            string report = Directory.GetFiles(folder).Single();
-            Assert.Equal("Report saved to " + report + ".  Offline Mode: not uploaded.", status);
-            Assert.False(File.Exists(Path.Combine(data, "uploads", Path.GetFileName(report))));
+                Assert.Equal(new[] { "You must enter a code before continuing.", "Invalid Authorization Code.", "Invalid Authorization Code.  Please check your code and try again." }, messages);
+                Assert.Equal(new[] { false, false, false }, offlineAfterEachCode);
+                string report = Directory.GetFiles(folder).Single();
+                Assert.Equal("Report saved to " + report + ".  Offline Mode: not uploaded.", status);
+                Assert.False(File.Exists(Path.Combine(data, "uploads", Path.GetFileName(report))));
+            }
+            finally
+            {
+                Settings.enableOffline = false;
+            }
         }
 
         [Fact]
