@@ -23,9 +23,9 @@ namespace Tests
             Assert.Equal(new[] { "Invoice Approval" }, GlobalCapture.listGAWorkflows().Select(workflow => workflow.Name));
             Assert.Single(GlobalCapture.listGAWorkflowsByDB(1));
             Assert.Empty(GlobalCapture.listGAWorkflowsByDB(2));
-            Assert.Equal(new[] { "Approve:ApprovalNode" }, GlobalCapture.returnGAWorkflowNodes().Select(node => node.Title + ":" + node.NodeType));
+            Assert.Equal(new[] { "Approve:ApprovalNode:Manager approval", "Notify:EmailNode:" }, GlobalCapture.returnGAWorkflowNodes().Select(node => node.Title + ":" + node.NodeType + ":" + node.Description));
             Assert.Equal(new[] { "Collect:/scans:Watch folder:", "Read:::Zonal OCR" }, GlobalCapture.returnGCWorkflowNodes().Select(node => node.Title + ":" + node.ServerPath + ":" + node.NodeTitle + ":" + node.Description));
-            Assert.Equal(3, GlobalCapture.returnWorkflowNodes().Count);
+            Assert.Equal(4, GlobalCapture.returnWorkflowNodes().Count);
             Assert.Equal(new[] { 1, 1, 2, 1, 3 }, new[] { GlobalCapture.countGAWorkflows(), GlobalCapture.countGCWorkflows(), GlobalCapture.countProcesses(), GlobalCapture.countProcesses(4), GlobalCapture.countProcessesNotComplete() });
             Assert.Equal(new[] { "2024-03=2", "2024-04=1" }, GlobalCapture.getDocumentCountsByMonth(connectionString).Select(month => month.Key + "=" + month.Value));
         }

@@ -43,7 +43,7 @@ namespace Tests
             Assert.Equal(0, SQL.runSQLQueryReturnValueInt("SELECT SUM(SIZE) FROM SSCATALOG WHERE IID = 99"));
             Assert.Equal(6, SQL.runSQLQueryReturnValueInt("SELECT 6.0"));
             Assert.Equal(0, SQL.runSQLQueryReturnValueInt("SELECT COUNT(*) FROM NOSUCHTABLE"));
-            Assert.Null(SQL.runSQLQueryReturnValueStringMultirow("SELECT NAME FROM NOSUCHTABLE"));
+            Assert.Empty(SQL.runSQLQueryReturnValueStringMultirow("SELECT NAME FROM NOSUCHTABLE"));
             Assert.Equal(0, SQL.executeReader("SELECT NAME FROM NOSUCHTABLE").Rows.Count);
             Assert.False(SQL.testSqlConnection("Server=127.0.0.1,1;User ID=ixretix;Password=standin;Connect Timeout=2"));
         }
@@ -92,6 +92,7 @@ namespace Tests
             Assert.Equal(new[] { "By Vendor", "Unpaid" }, GlobalSearch.searchListByArchive(1));
             Assert.Equal(new[] { "Approve Invoice", "Renewal Notice" }, GlobalSearch.DWFList());
             Assert.Equal(new[] { "Renewal Notice" }, GlobalSearch.DWFListByArchive(2));
+            Assert.Equal(new[] { "Invoices:Approve Invoice", "Contracts:Renewal Notice" }, GlobalSearch.wxcList().Select(workflow => workflow.ArchiveName + ":" + workflow.WFName));
             Assert.Equal(new[] { "Invoices:True", "Contracts:False" }, GlobalSearch.archiveList().Select(archive => archive.Name + ":" + archive.FullText));
             Assert.Equal(new[] { "Invoices:Invoice Number", "Invoices:Amount", "Invoices:Vendor", "Contracts:Due Date" }, GlobalSearch.archiveFieldList().Select(field => field.archiveName + ":" + field.fieldName));
             Assert.Equal(new[] { "Invoice Number:CHARACTER:", "Amount:DECIMAL:", "Vendor:CHARACTER:Vendors", "Due Date:DATETIME:" }, GlobalSearch.listFields().Select(field => field.fieldName + ":" + field.fieldType + ":" + field.fieldList));

@@ -62,9 +62,9 @@ namespace S9AppFramework
 
             public static string getRandomString(int length)
             {
-                // A new Random per call takes its seed from the clock, so calls close together can
-                // return the same string.
-                Random random = new Random();
+                // Each call's Random is seeded from a new GUID, not the clock, so calls close
+                // together draw their strings independently.
+                Random random = new Random(Guid.NewGuid().GetHashCode());
                 int randomnumber = random.Next();
                 const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
                 return new string(Enumerable.Repeat(chars, length).Select(s => s[random.Next(s.Length)]).ToArray());
@@ -521,7 +521,7 @@ namespace S9AppFramework
                     public static long archiveStoragePathsSize()
                     {
                         // Relies on the shared connection pointing at a database that has
-                        // SSARCHIVES. A null result from a failed query throws at .Values below.
+                        // SSARCHIVES. A failed query gives no tables, and so a size of 0.
                         Dictionary<int, string> tableNames = Data.SQL.runSQLQueryReturnValueStringMultirow("SELECT 'SSARCHIVE' + CAST(IID AS VARCHAR) FROM SSARCHIVES");
 
 
@@ -869,8 +869,9 @@ namespace S9AppFramework
                                     // A group not found in the domain makes FindByIdentity return
                                     // null; the exception goes to the catch, which returns 0 for
                                     // the whole count.
-                                    GroupPrincipal.FindByIdentity(new PrincipalContext(ContextType.Domain), dbUser.GroupOrUserName)
-                                        .Members.ToList().ForEach(member =>
+                                    using (PrincipalContext context = new PrincipalContext(ContextType.Domain))
+                                    using (GroupPrincipal group = GroupPrincipal.FindByIdentity(context, dbUser.GroupOrUserName))
+                                        group.Members.ToList().ForEach(member =>
                                     {
                                         if (!users.Contains(member.Name))
                                         {
@@ -956,7 +957,7 @@ namespace S9AppFramework
                     {
                         // SSA.IID is the archive ID; NAME comes from SSARCHIVES. A NULL in any
                         // flag column makes Convert.ToBoolean throw on DBNull.
-                        string sqlcmd = @"SELECT SSA.IID, WFNAME, WFDESCRIPTION, [NAME], ISSYSTEMWORKFLOW, MOVETOARCHIVE, NOTIFYUSER AS EMAILPRESENT, SETFIELDS, HASCHECKCRITERIA, CSVEXPORT FROM [SSARCHIVEWORKFLOWS] SSAF JOIN SSARCHIVES SSA ON SSA.IID = SSAF.ARCHIVEID ORDER BY ARCHIVEID, SSAF.IID ";
+                        string sqlcmd = @"SELECT SSA.IID, WFNAME, WFDESCRIPTION, SSA.[NAME], ISSYSTEMWORKFLOW, MOVETOARCHIVE, NOTIFYUSER AS EMAILPRESENT, SETFIELDS, HASCHECKCRITERIA, CSVEXPORT FROM [SSARCHIVEWORKFLOWS] SSAF JOIN SSARCHIVES SSA ON SSA.IID = SSAF.ARCHIVEID ORDER BY ARCHIVEID, SSAF.IID ";
                         DataTable dt = Data.SQL.executeReader(sqlcmd);
                         List<WXCWorkflowDetails> workflows = new List<WXCWorkflowDetails>();
 
@@ -1213,8 +1214,8 @@ namespace S9AppFramework
                             BsonDocument nodes = returnValue.Nodes;
 
                             // The Type test happens here because the query fetches all workflows.
-                            // Title, _t, Description and Key must exist on every node: GetValue
-                            // with a null default returns null, and ToString on that throws.
+                            // A node without Title, _t, Description or Key keeps null in that
+                            // property, as in returnGCWorkflowNodes.
                             if (returnValue.Type == 0)
                             {
 
@@ -1226,10 +1227,10 @@ namespace S9AppFramework
 
                                     workflowInfo.Nodes nodeInfo = new workflowInfo.Nodes();
 
-                                    nodeInfo.Title = (NodeInfo.GetValue("Title", null)).ToString();
-                                    nodeInfo.NodeType = (NodeInfo.GetValue("_t", null)).ToString();
-                                    nodeInfo.Description = (NodeInfo.GetValue("Description", null)).ToString();
-                                    nodeInfo.Key = (NodeInfo.GetValue("Key", null)).ToString();
+                                    nodeInfo.Title = (NodeInfo.GetValue("Title", null))?.ToString();
+                                    nodeInfo.NodeType = (NodeInfo.GetValue("_t", null))?.ToString();
+                                    nodeInfo.Description = (NodeInfo.GetValue("Description", null))?.ToString();
+                                    nodeInfo.Key = (NodeInfo.GetValue("Key", null))?.ToString();
 
                                     returnWorkflow.Add(nodeInfo);
                                 }
@@ -1787,7 +1788,6 @@ namespace S9AppFramework
                                 // rows) and no row give 0.
                                 object scalar = command.ExecuteScalar();
                                 int returnValue = scalar is DBNull ? 0 : Convert.ToInt32(scalar);
-                                closeSQLConnection();
                                 queryExecuted = true; // Query executed successfully
 
                                 return returnValue;
@@ -1813,6 +1813,10 @@ namespace S9AppFramework
                                 return 0; // Other SQL exception, return default value
                             }
                         }
+                        finally
+                        {
+                            closeSQLConnection();
+                        }
 
                     }
 
@@ -1834,7 +1838,6 @@ namespace S9AppFramework
                             object scalar = command.ExecuteScalar();
                             string returnValue = scalar is ValueType ? Convert.ToString(scalar) : (string)scalar;
 
-                            closeSQLConnection();
                             return returnValue;
                         }
                     }
@@ -1852,6 +1855,10 @@ namespace S9AppFramework
                             return null;
                         }
 
+                    }
+                    finally
+                    {
+                        closeSQLConnection();
                     }
                 }
 
@@ -1890,9 +1897,9 @@ namespace S9AppFramework
                     catch (Exception ex)
                     {
                         Logging.catchExceptions(ex, query);
-                        // Returns null on any failure, not an empty dictionary. Callers that read
-                        // .Values or enumerate the result will throw a NullReferenceException.
-                        return null;
+                        // Any failure gives an empty dictionary, so callers that read .Values get
+                        // no rows.
+                        return new Dictionary<int, string> { };
                     }
                 }
                 public static void runSQLQuery(string query)
@@ -1907,7 +1914,6 @@ namespace S9AppFramework
                             SqlCommand command = new SqlCommand(query, SQLServerSettings.SQLConnection);
                             command.CommandTimeout = 300;
                             string returnValue = (string)command.ExecuteScalar();
-                            closeSQLConnection();
                             return;
 
 
@@ -1916,6 +1922,10 @@ namespace S9AppFramework
                     catch (Exception ex)
                     {
                         Logging.catchExceptions(ex, query);
+                    }
+                    finally
+                    {
+                        closeSQLConnection();
                     }
                 }
 
@@ -1935,10 +1945,9 @@ namespace S9AppFramework
                         throw new ArgumentException("Invalid chart type specified.");
                     }
 
-                    Random random = new Random();
-                    // The ID is only four random digits, so two charts on one page can collide.
-                    // The canvas lookup then finds the first one and the second chart draws over
-                    // it.
+                    // Seeded from a new GUID, not the clock, so charts built in quick succession
+                    // draw their canvas IDs independently.
+                    Random random = new Random(Guid.NewGuid().GetHashCode());
                     string randNum = string.Format("myChart{0}", random.Next(1000, 9999));
                     StringBuilder labels = new StringBuilder();
                     StringBuilder data = new StringBuilder();
@@ -2003,7 +2012,7 @@ var myChart = new Chart(ctx, {
 
                 public static string generateBarChartHtml(string connectionString, string query, string title)
                 {
-                    Random random = new Random();
+                    Random random = new Random(Guid.NewGuid().GetHashCode());
                     string randNum = string.Format("myChart{0}", random.Next(1000, 9999));
                     using (SqlConnection con = new SqlConnection(connectionString))
                     {
@@ -2362,7 +2371,8 @@ var myChart = new Chart(ctx, {
 
             public static void catchExceptions(string Exception)
             {
-                // Settings load once; a bad or missing setting turns on console and file logging.
+                // Settings load once; a bad setting turns on console and file logging, and a
+                // missing one reads as off.
                 if (!loggingDetails.populated)
                     getLogging();
 
@@ -2372,6 +2382,9 @@ var myChart = new Chart(ctx, {
                     Console.WriteLine(Exception);
                     Console.ResetColor();
                 }
+
+                if (!loggingDetails.fileLogging)
+                    return;
 
                 DateTime timeOfError = DateTime.Now;
                 string filePath = Path.Combine(Environment.CurrentDirectory, @"logs");
@@ -2386,8 +2399,6 @@ var myChart = new Chart(ctx, {
                 try
                 {
                     exceptionLocker.AcquireWriterLock(5000);
-                    // Written whatever the fileLogging setting says; that flag is never checked
-                    // here.
                     File.AppendAllLines(System.IO.Path.Combine(filePath), new[] { timeOfError + " - " + Exception + "\r\n" });
                 }
                 finally

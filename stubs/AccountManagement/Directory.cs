@@ -17,7 +17,7 @@ namespace System.DirectoryServices.AccountManagement
         ApplicationDirectory = 2
     }
 
-    public class PrincipalContext
+    public class PrincipalContext : IDisposable
     {
         public PrincipalContext(ContextType contextType)
         {
@@ -25,6 +25,10 @@ namespace System.DirectoryServices.AccountManagement
         }
 
         public ContextType ContextType { get; }
+
+        public void Dispose()
+        {
+        }
 
         internal Dictionary<string, List<string>> readGroups()
         {
@@ -44,9 +48,13 @@ namespace System.DirectoryServices.AccountManagement
         }
     }
 
-    public class Principal
+    public class Principal : IDisposable
     {
         public string Name { get; set; }
+
+        public void Dispose()
+        {
+        }
     }
 
     public class UserPrincipal : Principal
