@@ -106,7 +106,7 @@ namespace Tests
             {
                 var messages = StandIns.RunProgram(() => new Main(), main =>
                 {
-                    folder = fillReportFields(main, skipMongoDB: true);
+                    folder = fillReportFields(main, customerName: "Fabrikam", skipMongoDB: true);
                     main.BeginInvoke((Action)(() =>
                     {
                         frmOffline offline = Application.OpenForms.OfType<frmOffline>().Single();
