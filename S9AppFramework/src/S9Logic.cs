@@ -65,7 +65,6 @@ namespace S9AppFramework
                 // Each call's Random is seeded from a new GUID, not the clock, so calls close
                 // together draw their strings independently.
                 Random random = new Random(Guid.NewGuid().GetHashCode());
-                int randomnumber = random.Next();
                 const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
                 return new string(Enumerable.Repeat(chars, length).Select(s => s[random.Next(s.Length)]).ToArray());
             }
@@ -221,10 +220,7 @@ namespace S9AppFramework
                     public static Dictionary<int, string> returnDatabaseIDs()
                     {
                         string sqlcmd = @"SELECT ID FROM SSMASTER.DBO.SSCONNECTIONSTRINGS ORDER BY ID";
-                        Dictionary<int, string> returnValue = new Dictionary<int, string> { };
-
-                        returnValue = Data.SQL.runSQLQueryReturnValueStringMultirow(sqlcmd);
-                        return returnValue;
+                        return Data.SQL.runSQLQueryReturnValueStringMultirow(sqlcmd);
                     }
                     public static string returnConnectionStringByID(string ID)
                     {
@@ -1107,9 +1103,8 @@ namespace S9AppFramework
                         var database = Data.MongoDB.dbClient.GetDatabase("WorkflowEngine");
                         var collection = database.GetCollection<BsonDocument>("workflows");
 
-                        // This filter is built but not used; Find takes an empty document, so all
-                        // workflows are fetched and the DBID test below does the selecting.
-                        var filter = Builders<BsonDocument>.Filter.Eq("Type", 1);
+                        // Find takes an empty document, so all workflows are fetched and the DBID
+                        // test below does the selecting.
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1, SVG: 1}";
 
 
@@ -1139,8 +1134,7 @@ namespace S9AppFramework
                         var database = Data.MongoDB.dbClient.GetDatabase("WorkflowEngine");
                         var collection = database.GetCollection<BsonDocument>("workflows");
 
-                        // Unused as well; the selection is by DBID > 0, not by Type.
-                        var filter = Builders<BsonDocument>.Filter.Eq("Type", 0);
+                        // The selection is by DBID > 0, not by Type.
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1, SVG: 1}";
 
 
@@ -1168,8 +1162,7 @@ namespace S9AppFramework
                         var database = Data.MongoDB.dbClient.GetDatabase("WorkflowEngine");
                         var collection = database.GetCollection<BsonDocument>("workflows");
 
-                        // Unused; only the DBID match below filters the results.
-                        var filter = Builders<BsonDocument>.Filter.Eq("Type", 0);
+                        // Only the DBID match below filters the results.
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1, SVG:1}";
 
 
@@ -1196,8 +1189,6 @@ namespace S9AppFramework
                         // Connect to the WorkflowEngine database
                         var database = Data.MongoDB.dbClient.GetDatabase("WorkflowEngine");
                         var collection = database.GetCollection<BsonDocument>("workflows");
-
-                        var filter = Builders<BsonDocument>.Filter.Eq("Type", 0);
 
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1}";
 
@@ -1603,13 +1594,13 @@ namespace S9AppFramework
 
                         // A default instance has an empty InstanceName and is listed by server
                         // name alone; a named instance becomes "server\instance".
-                        if (!String.IsNullOrEmpty(row["InstanceName"].ToString()))
+                        if (!String.IsNullOrEmpty(instanceName))
                         {
-                            servers.Add(row["ServerName"] + @"\" + row["InstanceName"]);
+                            servers.Add(serverName + @"\" + instanceName);
                         }
                         else
                         {
-                            servers.Add(row["ServerName"].ToString());
+                            servers.Add(serverName);
                         }
                     }
                     return servers;
@@ -1776,22 +1767,17 @@ namespace S9AppFramework
                     {
                         try
                         {
-                            using (SqlConnection connection = new SqlConnection(SQLServerSettings.SQLServer))
-                            {
-                                // The query runs on the shared SQLServerSettings.SQLConnection,
-                                // not on the local connection opened by the using block. The local
-                                // one is never opened and is only disposed.
-                                openSQLConnection();
-                                SqlCommand command = new SqlCommand(query, SQLServerSettings.SQLConnection);
-                                command.CommandTimeout = 300;
-                                // A bigint or decimal answer is converted; NULL (SUM over no
-                                // rows) and no row give 0.
-                                object scalar = command.ExecuteScalar();
-                                int returnValue = scalar is DBNull ? 0 : Convert.ToInt32(scalar);
-                                queryExecuted = true; // Query executed successfully
+                            // The query runs on the shared SQLServerSettings.SQLConnection.
+                            openSQLConnection();
+                            SqlCommand command = new SqlCommand(query, SQLServerSettings.SQLConnection);
+                            command.CommandTimeout = 300;
+                            // A bigint or decimal answer is converted; NULL (SUM over no
+                            // rows) and no row give 0.
+                            object scalar = command.ExecuteScalar();
+                            int returnValue = scalar is DBNull ? 0 : Convert.ToInt32(scalar);
+                            queryExecuted = true; // Query executed successfully
 
-                                return returnValue;
-                            }
+                            return returnValue;
                         }
                         catch (SqlException ex)
                         {
@@ -1827,19 +1813,16 @@ namespace S9AppFramework
                 {
                     try
                     {
-                        using (SqlConnection connection = new SqlConnection(SQLServerSettings.SQLServer))
-                        {
-                            openSQLConnection();
-                            SqlCommand command = new SqlCommand(query, SQLServerSettings.SQLConnection);
-                            command.CommandTimeout = 300;
-                            // A numeric answer comes back as its text. A NULL answer fails the
-                            // cast, the catch logs it, and the method returns null or ""
-                            // depending on returnEmpty.
-                            object scalar = command.ExecuteScalar();
-                            string returnValue = scalar is ValueType ? Convert.ToString(scalar) : (string)scalar;
+                        openSQLConnection();
+                        SqlCommand command = new SqlCommand(query, SQLServerSettings.SQLConnection);
+                        command.CommandTimeout = 300;
+                        // A numeric answer comes back as its text. A NULL answer fails the
+                        // cast, the catch logs it, and the method returns null or ""
+                        // depending on returnEmpty.
+                        object scalar = command.ExecuteScalar();
+                        string returnValue = scalar is ValueType ? Convert.ToString(scalar) : (string)scalar;
 
-                            return returnValue;
-                        }
+                        return returnValue;
                     }
                     catch (Exception ex)
                     {
@@ -1907,17 +1890,10 @@ namespace S9AppFramework
 
                     try
                     {
-                        using (SqlConnection connection = new SqlConnection(SQLServerSettings.SQLServer))
-                        {
-
-                            openSQLConnection();
-                            SqlCommand command = new SqlCommand(query, SQLServerSettings.SQLConnection);
-                            command.CommandTimeout = 300;
-                            string returnValue = (string)command.ExecuteScalar();
-                            return;
-
-
-                        }
+                        openSQLConnection();
+                        SqlCommand command = new SqlCommand(query, SQLServerSettings.SQLConnection);
+                        command.CommandTimeout = 300;
+                        command.ExecuteScalar();
                     }
                     catch (Exception ex)
                     {
