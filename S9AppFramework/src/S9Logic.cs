@@ -1108,15 +1108,15 @@ namespace S9AppFramework
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1, SVG: 1}";
 
 
-                        var formslist = collection.Find(new BsonDocument()).Project(projection).ToList();
+                        var workflowDocuments = collection.Find(new BsonDocument()).Project(projection).ToList();
 
 
 
                         List<workflowInfo.workflow> returnWorkflow = new List<workflowInfo.workflow> { };
 
-                        foreach (var form in formslist)
+                        foreach (var workflowDocument in workflowDocuments)
                         {
-                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(form);
+                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(workflowDocument);
 
                             // DBID 0 picks workflows not tied to a database. listGAWorkflows keeps
                             // DBID > 0 instead, so the two lists never overlap.
@@ -1138,15 +1138,15 @@ namespace S9AppFramework
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1, SVG: 1}";
 
 
-                        var formslist = collection.Find(new BsonDocument()).Project(projection).ToList();
+                        var workflowDocuments = collection.Find(new BsonDocument()).Project(projection).ToList();
 
 
 
                         List<workflowInfo.workflow> returnWorkflow = new List<workflowInfo.workflow> { };
 
-                        foreach (var form in formslist)
+                        foreach (var workflowDocument in workflowDocuments)
                         {
-                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(form);
+                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(workflowDocument);
 
                             if (returnValue.DBID > 0)
                             {
@@ -1166,15 +1166,15 @@ namespace S9AppFramework
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1, SVG:1}";
 
 
-                        var formslist = collection.Find(new BsonDocument()).Project(projection).ToList();
+                        var workflowDocuments = collection.Find(new BsonDocument()).Project(projection).ToList();
 
 
 
                         List<workflowInfo.workflow> returnWorkflow = new List<workflowInfo.workflow> { };
 
-                        foreach (var form in formslist)
+                        foreach (var workflowDocument in workflowDocuments)
                         {
-                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(form);
+                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(workflowDocument);
 
                             if (returnValue.DBID == DBID)
                             {
@@ -1193,13 +1193,13 @@ namespace S9AppFramework
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1}";
 
 
-                        var formslist = collection.Find(new BsonDocument()).Project(projection).ToList();
+                        var workflowDocuments = collection.Find(new BsonDocument()).Project(projection).ToList();
 
                         List<workflowInfo.Nodes> returnWorkflow = new List<workflowInfo.Nodes> { };
 
-                        foreach (var form in formslist)
+                        foreach (var workflowDocument in workflowDocuments)
                         {
-                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(form);
+                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(workflowDocument);
                             // A workflow with no Nodes field deserializes to null here, and the
                             // foreach below then throws.
                             BsonDocument nodes = returnValue.Nodes;
@@ -1214,14 +1214,14 @@ namespace S9AppFramework
                                 // AsBsonDocument throws.
                                 foreach (var element in nodes)
                                 {
-                                    var NodeInfo = element.Value.AsBsonDocument;
+                                    var nodeDocument = element.Value.AsBsonDocument;
 
                                     workflowInfo.Nodes nodeInfo = new workflowInfo.Nodes();
 
-                                    nodeInfo.Title = (NodeInfo.GetValue("Title", null))?.ToString();
-                                    nodeInfo.NodeType = (NodeInfo.GetValue("_t", null))?.ToString();
-                                    nodeInfo.Description = (NodeInfo.GetValue("Description", null))?.ToString();
-                                    nodeInfo.Key = (NodeInfo.GetValue("Key", null))?.ToString();
+                                    nodeInfo.Title = (nodeDocument.GetValue("Title", null))?.ToString();
+                                    nodeInfo.NodeType = (nodeDocument.GetValue("_t", null))?.ToString();
+                                    nodeInfo.Description = (nodeDocument.GetValue("Description", null))?.ToString();
+                                    nodeInfo.Key = (nodeDocument.GetValue("Key", null))?.ToString();
 
                                     returnWorkflow.Add(nodeInfo);
                                 }
@@ -1242,13 +1242,13 @@ namespace S9AppFramework
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1}";
 
 
-                        var formslist = collection.Find(new BsonDocument()).Project(projection).ToList();
+                        var workflowDocuments = collection.Find(new BsonDocument()).Project(projection).ToList();
 
                         List<workflowInfo.Nodes> returnWorkflow = new List<workflowInfo.Nodes> { };
 
-                        foreach (var form in formslist)
+                        foreach (var workflowDocument in workflowDocuments)
                         {
-                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(form);
+                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(workflowDocument);
                             BsonDocument nodes = returnValue.Nodes;
 
                             if (returnValue.Type == 1)
@@ -1256,7 +1256,7 @@ namespace S9AppFramework
 
                                 foreach (var element in nodes)
                                 {
-                                    var NodeInfo = element.Value.AsBsonDocument;
+                                    var nodeDocument = element.Value.AsBsonDocument;
 
                                     workflowInfo.Nodes nodeInfo = new workflowInfo.Nodes();
 
@@ -1264,18 +1264,18 @@ namespace S9AppFramework
                                     // Missing keys are checked first, so a node without one of
                                     // these fields keeps null in that property instead of
                                     // throwing.
-                                    if (NodeInfo.Contains("Title"))
-                                        nodeInfo.Title = (NodeInfo.GetValue("Title", null)).ToString();
-                                    if (NodeInfo.Contains("_t"))
-                                        nodeInfo.NodeType = (NodeInfo.GetValue("_t", null)).ToString();
-                                    if (NodeInfo.Contains("Description"))
-                                        nodeInfo.Description = (NodeInfo.GetValue("Description", null)).ToString();
-                                    if (NodeInfo.Contains("Key"))
-                                        nodeInfo.Key = (NodeInfo.GetValue("Key", null)).ToString();
-                                    if (NodeInfo.Contains("ServerPath"))
-                                        nodeInfo.ServerPath = (NodeInfo.GetValue("ServerPath", null)).ToString();
-                                    if (NodeInfo.Contains("Text"))
-                                        nodeInfo.NodeTitle = (NodeInfo.GetValue("Text", null)).ToString();
+                                    if (nodeDocument.Contains("Title"))
+                                        nodeInfo.Title = (nodeDocument.GetValue("Title", null)).ToString();
+                                    if (nodeDocument.Contains("_t"))
+                                        nodeInfo.NodeType = (nodeDocument.GetValue("_t", null)).ToString();
+                                    if (nodeDocument.Contains("Description"))
+                                        nodeInfo.Description = (nodeDocument.GetValue("Description", null)).ToString();
+                                    if (nodeDocument.Contains("Key"))
+                                        nodeInfo.Key = (nodeDocument.GetValue("Key", null)).ToString();
+                                    if (nodeDocument.Contains("ServerPath"))
+                                        nodeInfo.ServerPath = (nodeDocument.GetValue("ServerPath", null)).ToString();
+                                    if (nodeDocument.Contains("Text"))
+                                        nodeInfo.NodeTitle = (nodeDocument.GetValue("Text", null)).ToString();
 
                                     returnWorkflow.Add(nodeInfo);
                                 }
@@ -1299,36 +1299,36 @@ namespace S9AppFramework
                         var projection = "{_id: 1, Name: 1, Published: 1, Type: 1, DBID: 1, GSPortalID: 1, SaveDate: 1, Description: 1, Nodes: 1, Properties: 1}";
 
 
-                        var formslist = collection.Find(new BsonDocument()).Project(projection).ToList();
+                        var workflowDocuments = collection.Find(new BsonDocument()).Project(projection).ToList();
 
                         List<workflowInfo.Nodes> returnWorkflow = new List<workflowInfo.Nodes> { };
 
-                        foreach (var form in formslist)
+                        foreach (var workflowDocument in workflowDocuments)
                         {
-                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(form);
+                            workflowInfo.workflow returnValue = BsonSerializer.Deserialize<workflowInfo.workflow>(workflowDocument);
                             BsonDocument nodes = returnValue.Nodes;
 
 
 
                             foreach (var element in nodes)
                             {
-                                var NodeInfo = element.Value.AsBsonDocument;
+                                var nodeDocument = element.Value.AsBsonDocument;
 
                                 workflowInfo.Nodes nodeInfo = new workflowInfo.Nodes();
 
 
-                                if (NodeInfo.Contains("Title"))
-                                    nodeInfo.Title = (NodeInfo.GetValue("Title", null)).ToString();
-                                if (NodeInfo.Contains("_t"))
-                                    nodeInfo.NodeType = (NodeInfo.GetValue("_t", null)).ToString();
-                                if (NodeInfo.Contains("Description"))
-                                    nodeInfo.Description = (NodeInfo.GetValue("Description", null)).ToString();
-                                if (NodeInfo.Contains("Key"))
-                                    nodeInfo.Key = (NodeInfo.GetValue("Key", null)).ToString();
-                                if (NodeInfo.Contains("ServerPath"))
-                                    nodeInfo.ServerPath = (NodeInfo.GetValue("ServerPath", null)).ToString();
-                                if (NodeInfo.Contains("Text"))
-                                    nodeInfo.NodeTitle = (NodeInfo.GetValue("Text", null)).ToString();
+                                if (nodeDocument.Contains("Title"))
+                                    nodeInfo.Title = (nodeDocument.GetValue("Title", null)).ToString();
+                                if (nodeDocument.Contains("_t"))
+                                    nodeInfo.NodeType = (nodeDocument.GetValue("_t", null)).ToString();
+                                if (nodeDocument.Contains("Description"))
+                                    nodeInfo.Description = (nodeDocument.GetValue("Description", null)).ToString();
+                                if (nodeDocument.Contains("Key"))
+                                    nodeInfo.Key = (nodeDocument.GetValue("Key", null)).ToString();
+                                if (nodeDocument.Contains("ServerPath"))
+                                    nodeInfo.ServerPath = (nodeDocument.GetValue("ServerPath", null)).ToString();
+                                if (nodeDocument.Contains("Text"))
+                                    nodeInfo.NodeTitle = (nodeDocument.GetValue("Text", null)).ToString();
 
                                 returnWorkflow.Add(nodeInfo);
                             }
@@ -1924,7 +1924,7 @@ namespace S9AppFramework
                     // Seeded from a new GUID, not the clock, so charts built in quick succession
                     // draw their canvas IDs independently.
                     Random random = new Random(Guid.NewGuid().GetHashCode());
-                    string randNum = string.Format("myChart{0}", random.Next(1000, 9999));
+                    string canvasID = string.Format("myChart{0}", random.Next(1000, 9999));
                     StringBuilder labels = new StringBuilder();
                     StringBuilder data = new StringBuilder();
 
@@ -1946,9 +1946,9 @@ namespace S9AppFramework
                     // The output needs Chart.js loaded on the page, as createHTMLBootstrapReport
                     // does. The six colours repeat for any data beyond six entries.
                     return @"
-<canvas id='" + randNum + @"'></canvas>
+<canvas id='" + canvasID + @"'></canvas>
 <script>
-var ctx = document.getElementById('" + randNum + @"').getContext('2d');
+var ctx = document.getElementById('" + canvasID + @"').getContext('2d');
 var myChart = new Chart(ctx, {
     type: '" + chartType + @"', // Set the type of chart based on the parameter.
     data: {
@@ -1989,7 +1989,7 @@ var myChart = new Chart(ctx, {
                 public static string generateBarChartHtml(string connectionString, string query, string title)
                 {
                     Random random = new Random(Guid.NewGuid().GetHashCode());
-                    string randNum = string.Format("myChart{0}", random.Next(1000, 9999));
+                    string canvasID = string.Format("myChart{0}", random.Next(1000, 9999));
                     using (SqlConnection con = new SqlConnection(connectionString))
                     {
                         using (SqlCommand cmd = new SqlCommand(query, con))
@@ -2015,9 +2015,9 @@ var myChart = new Chart(ctx, {
                             }
 
                             string htmlContent = @"
-<canvas id='" + randNum + @"'></canvas>
+<canvas id='" + canvasID + @"'></canvas>
 <script>
-var ctx = document.getElementById('" + randNum + @"').getContext('2d');
+var ctx = document.getElementById('" + canvasID + @"').getContext('2d');
 var myChart = new Chart(ctx, {
     type: 'bar',
     data: {
@@ -2140,11 +2140,11 @@ var myChart = new Chart(ctx, {
 
                     // Random text plus a GUID without dashes gives a unique id, so each panel's
                     // collapse link opens only its own body.
-                    String GUIDList = S9Logic.Ops.getRandomString(10) + S9Logic.Ops.getRandomString(12);
+                    String panelID = S9Logic.Ops.getRandomString(10) + S9Logic.Ops.getRandomString(12);
 
-                    GUIDList = GUIDList + "_" + System.Guid.NewGuid().ToString().Replace("-", "");
+                    panelID = panelID + "_" + System.Guid.NewGuid().ToString().Replace("-", "");
 
-                    return "<div class='panel-group'><div class='panel panel-" + style + "'><div class='panel-heading'><h3 class='panel-title'><a data-toggle='collapse' href='#" + GUIDList + "'>" + title + "</a> " + badge + "</h3></div><div id='" + GUIDList + "' class='panel-collapse collapse" + openExpanded + "'><div class='panel-body'>" + contents + "</div><div class='panel-footer'>" + footer + "</div></div></div></div>";
+                    return "<div class='panel-group'><div class='panel panel-" + style + "'><div class='panel-heading'><h3 class='panel-title'><a data-toggle='collapse' href='#" + panelID + "'>" + title + "</a> " + badge + "</h3></div><div id='" + panelID + "' class='panel-collapse collapse" + openExpanded + "'><div class='panel-body'>" + contents + "</div><div class='panel-footer'>" + footer + "</div></div></div></div>";
                 }
 
                 private static string safeURLCharacters(string input)
@@ -2345,7 +2345,7 @@ var myChart = new Chart(ctx, {
                 catchExceptions(ex.Message + ex.Source + ex.StackTrace);
             }
 
-            public static void catchExceptions(string Exception)
+            public static void catchExceptions(string Message)
             {
                 // Settings load once; a bad setting turns on console and file logging, and a
                 // missing one reads as off.
@@ -2355,7 +2355,7 @@ var myChart = new Chart(ctx, {
                 if (loggingDetails.consoleLogging)
                 {
                     Console.ForegroundColor = ConsoleColor.Red;
-                    Console.WriteLine(Exception);
+                    Console.WriteLine(Message);
                     Console.ResetColor();
                 }
 
@@ -2375,7 +2375,7 @@ var myChart = new Chart(ctx, {
                 try
                 {
                     exceptionLocker.AcquireWriterLock(5000);
-                    File.AppendAllLines(System.IO.Path.Combine(filePath), new[] { timeOfError + " - " + Exception + "\r\n" });
+                    File.AppendAllLines(System.IO.Path.Combine(filePath), new[] { timeOfError + " - " + Message + "\r\n" });
                 }
                 finally
                 {
