@@ -29,21 +29,19 @@ namespace DorvoLia
                 Task<HttpResponseMessage> task = Task.Run(() => client.GetAsync("default?file=" + filename));
                 task.Wait();
                 HttpResponseMessage response = task.Result;
-                HttpStatusCode statuscode = response.StatusCode;
-                string code = statuscode.ToString();
-                if (code == "OK")
+                if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    var responsem = Task.Run(() => response.Content.ReadAsStringAsync()).Result;
-                    dynamic data = JsonConvert.DeserializeObject(responsem);
-                    string ur = Convert.ToString(data.body);
-                    ur = ur.Trim('"');
+                    var responseBody = Task.Run(() => response.Content.ReadAsStringAsync()).Result;
+                    dynamic data = JsonConvert.DeserializeObject(responseBody);
+                    string uploadUrl = Convert.ToString(data.body);
+                    uploadUrl = uploadUrl.Trim('"');
 
                     ByteArrayContent fileContent = new ByteArrayContent(File.ReadAllBytes(filePath));
                    
-                    Task<HttpResponseMessage> task1 = Task.Run(() => client.PutAsync(ur, fileContent));
-                    task1.Wait();
-                    HttpResponseMessage response1 = task1.Result;
-                    return response1.IsSuccessStatusCode;
+                    Task<HttpResponseMessage> uploadTask = Task.Run(() => client.PutAsync(uploadUrl, fileContent));
+                    uploadTask.Wait();
+                    HttpResponseMessage uploadResponse = uploadTask.Result;
+                    return uploadResponse.IsSuccessStatusCode;
                 }
                 else
                     return false;
